@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI.Screens
+{
+    /// <summary>
+    /// Adds nothing to BaseScreen. It is shown by name through UIManager.
+    /// </summary>
+    internal class HowToScreen : BaseScreen
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace UI.Screens
+{
+    /// <summary>
+    /// Adds nothing to BaseScreen. It is shown by name through UIManager.
+    /// </summary>
+    public class PlayScreen : BaseScreen
+    {
+        
+    }
+}

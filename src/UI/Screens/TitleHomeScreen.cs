@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UI.Screens
+{
+    /// <summary>
+    /// Adds nothing to BaseScreen. It is shown by name through UIManager.
+    /// </summary>
+    internal class TitleHomeScreen : BaseScreen
+    {
+    }
+}
