@@ -36,6 +36,7 @@ public class AudioManager : MonoBehaviour
 	{
 		// Throws if no chant has finished fading in yet.
 		activeChanting.Stop();
+		activeChanting = null;
 		ToggleRandomPlaying(false);
 	}
 
