@@ -27,9 +27,11 @@ public class BubbleGenerator : MonoBehaviour
             {
                 // Any time past appearEvery is dropped rather than carried into the next interval.
                 timer = 0;
+                protestorBubble = CreateBubble(BubbleOwner.PROTESTORS);
                 var attemptCount = 0;
                 do
                 {
+                    if (!policeBubble) policeBubble = CreateBubble(BubbleOwner.POLICE);
                     // Stops after 51 attempts so a frame cannot loop forever.
                     if (attemptCount++ > 50) break;
                     if (policeBubble.GetComponent<Bubble>().keyCode ==
@@ -61,5 +63,17 @@ public class BubbleGenerator : MonoBehaviour
                 policeBubble = null;
             }
         }
+    }
+
+    // Made under the wave camera like GameManager's bubbles, with a random letter from a to y.
+    private GameObject CreateBubble(BubbleOwner owner)
+    {
+        var bubble = Instantiate(bubblePrefab, gameManager.listener.camera.transform, false).GetComponent<Bubble>();
+        bubble.owner = owner;
+        bubble.scoreIncrease = scoreIncrease;
+        bubble.keyCode = (KeyCode)Random.Range((int)'a', (int)'z');
+        bubble.GetComponentInChildren<TextMesh>().text = bubble.keyCode.ToString();
+        bubble.transform.localPosition = new Vector3(-100, Random.Range(-20, 20), 2);
+        return bubble.gameObject;
     }
 }

@@ -372,4 +372,22 @@ public class GameTests
 		Assert.Equal(15, follow.score);
 		Assert.Equal("15", text.text);
 	}
+
+	[Fact]
+	public void BubbleGeneratorMakesPairsThatEitherLetterClears()
+	{
+		var generator = gm.gameObject.AddComponent<BubbleGenerator>();
+		generator.bubblePrefab = scene.policeBubble.gameObject;
+		generator.appearEvery = 1;
+		StartPlay();
+		Run(1.1f);
+		var pair = Bubbles().OrderBy(b => b.owner).ToArray();
+		Assert.Equal(new[] { BubbleOwner.POLICE, BubbleOwner.PROTESTORS }, pair.Select(b => b.owner));
+		Assert.NotEqual(pair[0].keyCode, pair[1].keyCode);
+		Assert.True(Vector2.Distance(pair[0].transform.position, pair[1].transform.position) >= 10);
+		Assert.Equal(pair[1].keyCode.ToString(), pair[1].GetComponentInChildren<TextMesh>().text);
+		Engine.Press(pair[1].keyCode);
+		Engine.Frame(Step);
+		Assert.Empty(Bubbles());
+	}
 }
