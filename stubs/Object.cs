@@ -39,7 +39,8 @@ namespace UnityEngine
 			var counterparts = new Dictionary<Object, Object>();
 			var clone = source.Clone(null, counterparts);
 			clone.name = source.name + "(Clone)";
-			clone.transform.SetParent(parent, worldPositionStays);
+			clone.transform.SetParent(parent, false);
+			if (worldPositionStays) clone.transform.position = source.transform.position;
 			clone.SetActive(source.activeSelf);
 			return (T)counterparts[original];
 		}
@@ -90,10 +91,11 @@ namespace UnityEngine
 			return component;
 		}
 
-		void Attach(Component component)
+		Component Attach(Component component)
 		{
 			component.gameObject = this;
 			components.Add(component);
+			return component;
 		}
 
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
@@ -128,14 +130,12 @@ namespace UnityEngine
 		internal GameObject Clone(Transform parent, Dictionary<Object, Object> counterparts)
 		{
 			var copy = new GameObject(name, transform.GetType()) { layer = layer, tag = tag };
-			copy.active = false;
 			copy.transform.SetParent(parent, false);
 			copy.active = parent != null && active;
 			counterparts[this] = copy;
 			foreach (var component in components)
 			{
-				var twin = component is Transform ? copy.transform : (Component)Activator.CreateInstance(component.GetType(), true);
-				if (twin != copy.transform) copy.Attach(twin);
+				var twin = component is Transform ? copy.transform : copy.Attach((Component)Activator.CreateInstance(component.GetType(), true));
 				for (var type = component.GetType(); type != typeof(Component); type = type.BaseType)
 					foreach (var field in type.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 						if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly)
