@@ -123,6 +123,7 @@ public class AudioManager : MonoBehaviour
 
 				steps -= 1;
 			}
+			if (activeChanting) activeChanting.Stop();
 			activeChanting = source;
 		}
 		else

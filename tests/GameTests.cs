@@ -263,6 +263,7 @@ public class GameTests
 		var second = Playing().Single(s => s.clip.name == "base");
 		Assert.Equal(1, second.volume, 2);
 		Assert.Equal(0, first.volume, 2);
+		Assert.False(first.isPlaying);
 		audio.PlayChantEnd("alaska-end");
 		Assert.Contains(Playing(), s => s.clip.name == "alaska-end" && !s.loop);
 		Assert.Equal(1 / 1.2f, second.volume, 2);
@@ -318,6 +319,10 @@ public class GameTests
 			Engine.Press(KeyCode.Escape);
 			Engine.Frame(Step);
 		}
+		modal.Show("Done", "Bye", "OK", () => ran += "k");
+		Engine.Frame(Step);
+		Engine.Press(KeyCode.Escape);
+		Engine.Frame(Step);
 		Assert.Equal("okcn", ran);
 		Assert.Empty(modal.GetComponentsInChildren<Button>());
 	}

@@ -109,7 +109,7 @@ namespace UI
 
 			//if has cancel event, use that or use not event
 			if (cancelEvent != null) backEvent = cancelEvent;
-			else if (noEvent != null) backEvent = noEvent;
+			else backEvent = noEvent;
 
 			// Clears the handlers from the previous Show so that callbacks do not pile up across
 			// popups.
