@@ -34,8 +34,7 @@ public class AudioManager : MonoBehaviour
 	// Stop the chant
 	public void StopChanting()
 	{
-		// Throws if no chant has finished fading in yet.
-		activeChanting.Stop();
+		if (activeChanting) activeChanting.Stop();
 		activeChanting = null;
 		ToggleRandomPlaying(false);
 	}
@@ -146,9 +145,7 @@ public class AudioManager : MonoBehaviour
     {
 		AudioSource source = audioSourcesPool.GetFreeSource();
 		activeRandom = source;
-		// Floor of value times count indexes 0..Count-1 except when Random.value returns exactly
-		// 1.
-		source.clip = randomClips[(int)Mathf.Floor(Random.value * randomClips.Count)];
+		source.clip = randomClips[Random.Range(0, randomClips.Count)];
 		source.volume = (startVolume / 1.5f);
 		source.loop = false;
 		source.Play();

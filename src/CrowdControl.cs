@@ -126,8 +126,7 @@ public class CrowdControl : MonoBehaviour
 
 			for (int i = 0; i < n; i++)
 			{
-				// Ceil minus one maps value in (0,1] to 0..Count-1; a value of exactly 0 gives -1.
-				int index = -1 + (int)Mathf.Ceil(Random.value * peopleTemplates.Count);
+				int index = Random.Range(0, peopleTemplates.Count);
 				Animator template = peopleTemplates[index];
 				Animator inst = Object.Instantiate(template, template.transform.parent);
 				peopleViews.Add(inst);
@@ -202,14 +201,14 @@ public class CrowdControl : MonoBehaviour
 		if (!activatableBubble)
 		{
 			// Clones a random one of the original templates when every bubble is in use.
-			BubbleSpeechControl emptyBubble = this.bubbles[(int)Mathf.Floor(Random.value * bubbleTemplatesM)];
+			BubbleSpeechControl emptyBubble = this.bubbles[Random.Range(0, bubbleTemplatesM)];
 			activatableBubble = Object.Instantiate(emptyBubble, emptyBubble.transform.parent);
 			this.bubbles.Add(activatableBubble);
 		}
 
 		if (activatableBubble.isThinkBubble)
 		{
-			activatableBubble.text = Strings.randomThinkTexts[(int)Mathf.Floor(Random.value * Strings.randomThinkTexts.Count)];
+			activatableBubble.text = Strings.randomThinkTexts[Random.Range(0, Strings.randomThinkTexts.Count)];
 			activatableBubble.Activate(charM, charA.transform);
 			activatableBubble.gameObject.SetActive(true);
 		}
@@ -256,7 +255,7 @@ public class CrowdControl : MonoBehaviour
 					this.DeactivateBubble(charM);
 				}
 				charM.nextStateChangeTime = Time.timeSinceLevelLoad + this.minSecondsChangeState + Random.value * (this.maxSecondsChangeState - this.minSecondsChangeState);
-				charM.state = CharacterModel.RANDOM_STATES[(int)Mathf.Floor(Random.value * CharacterModel.RANDOM_STATES.Length)];
+				charM.state = CharacterModel.RANDOM_STATES[Random.Range(0, CharacterModel.RANDOM_STATES.Length)];
 
 				switch (charM.state)
 				{

@@ -129,8 +129,6 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public static float Abs(float f) => Math.Abs(f);
-		public static float Ceil(float f) => MathF.Ceiling(f);
-		public static float Floor(float f) => MathF.Floor(f);
 		public static float Round(float f) => MathF.Round(f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
 	}

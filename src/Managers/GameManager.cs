@@ -279,7 +279,7 @@ namespace Managers {
 
 		public void Play() {
 			StartCoroutine(ShowWave());
-			Bubbles.Clear();
+			ClearBubbles();
 			// The first chant starts after 0.5 s and a new one every 30 s.
 			InvokeRepeating("PlayNewChant", .5f, 30f);
 			Score = 0f;
