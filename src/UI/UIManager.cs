@@ -71,7 +71,7 @@ namespace UI
 		public T GetCurrentScreen<T> () where T : BaseScreen {
 			// Throws InvalidCastException if the current screen is not a T. Returns null before
 			// any screen is shown.
-			return (T)(object)currentScreen;
+			return (T)currentScreen;
 		}
 
 		public T GetScreen<T>(string screenName) where T : BaseScreen
@@ -80,10 +80,10 @@ namespace UI
 			if (screens.ContainsKey(screenName))
 			{
 				// The cast throws if the named screen is not a T. Unknown names give null.
-				return (T)(object)screens[screenName];
+				return (T)screens[screenName];
 			}
 
-			return (T)(object)null;
+			return null;
 		}
 
 		//Show the screen with specified names
