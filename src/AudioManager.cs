@@ -102,7 +102,7 @@ public class AudioManager : MonoBehaviour
 		if (chantReq.asset != null)
 		{
 			AudioSource source = audioSourcesPool.GetFreeSource();
-			source.clip = ((AudioClip)chantReq.asset);
+			source.clip = (AudioClip)chantReq.asset;
 
 			// steps is 6 after the loop above, not 5, because of the post-increment on the failing
 			// test.

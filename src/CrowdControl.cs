@@ -114,7 +114,7 @@ public class CrowdControl : MonoBehaviour
 			{
 				// Each non-last row gets the average plus or minus one, e.g. 17 over 4 rows gives
 				// 3 to 5.
-				n = ((int)(Mathf.Round((Random.value * 2.0f) - 1 + (float)this.crowdN / (float)this.crowdRows)));
+				n = ((int)(Mathf.Round((Random.value * 2.0f) - 1 + (float)this.crowdN / this.crowdRows)));
 				summedN += n;
 			}
 			else // fill up last
@@ -148,7 +148,7 @@ public class CrowdControl : MonoBehaviour
 		// Rows split the unit height; each row is spread evenly across unit width with count+1
 		// gaps.
 		float stepY = 1.0f / this.crowdRows;
-		float centerY = -0.5f + 0.0f;
+		float centerY = -0.5f;
 		Vector3 parentPos = this.transform.TransformPoint(new Vector3(this.pivotLeft ? -0.5f : 0.5f, 0, 0));
 
 		Transform crowdParent = peopleViews[0].transform.parent;

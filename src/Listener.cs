@@ -62,7 +62,7 @@ public class Listener : MonoBehaviour
 						average += Mathf.Abs(data[i]);
 					}
 
-					average /= data.Length * 1f;
+					average /= data.Length;
 					// Exponential smoothing: with weight 0.1, a jump from 0 to 1 gives 0.1, then
 					// 0.19.
 					average = lastVal = Mathf.Lerp(lastVal, average, weight);

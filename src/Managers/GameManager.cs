@@ -175,9 +175,7 @@ namespace Managers {
 					// Up to 50 times, the police bubble is re-placed and given a new letter until
 					// the letters differ and the bubbles are at least 20 world units apart. After
 					// 50 tries the pair is kept as it is.
-					for (var i = 0;; i++) {
-						if (i >= 50)
-							break;
+					for (var i = 0; i < 50; i++) {
 						if (r == r2 || Vector2.Distance(pl.transform.position, pr.transform.position) < 20f) {
 							pl.transform.localPosition = new Vector3(-100,
 									Random.Range(-20, 20),
