@@ -23,10 +23,10 @@ public class BubbleSpeechControl : MonoBehaviour
 		if ( charM.headOffset.y == 0f )
 		{
 			var charRenderer = body.GetComponentInChildren<SpriteRenderer>();
-			float siz = 0.22f;
+			float size = 0.22f;
 			// Height is sprite pixels over pixels-per-unit times body y scale, divided by 1.5,
 			// placing the bubble near the head.
-			charM.headOffset = new Vector3(-siz, charRenderer.sprite.rect.height / charRenderer.sprite.pixelsPerUnit * body.transform.localScale.y / 1.5f, -0.01f);
+			charM.headOffset = new Vector3(-size, charRenderer.sprite.rect.height / charRenderer.sprite.pixelsPerUnit * body.transform.localScale.y / 1.5f, -0.01f);
 		}
 		mesh.text = text;
 		transform.localPosition = body.transform.localPosition + charM.headOffset;

@@ -81,11 +81,11 @@ namespace Managers {
 			var leftPoint = new Vector3(-PoliceRadius + 10, -PoliceRadius + 10, 2f);
 			var rightPoint = new Vector3(PoliceRadius + 10, PoliceRadius + 10, 2f);
 			try {
-				var p1Inscreen = listener.camera.WorldToScreenPoint(leftPoint);
+				var p1InScreen = listener.camera.WorldToScreenPoint(leftPoint);
 				var p2InScreen = listener.camera.WorldToScreenPoint(rightPoint);
 
-				screenWidth = p2InScreen.x - p1Inscreen.x;
-				screenHeight = p2InScreen.y - p1Inscreen.y;
+				screenWidth = p2InScreen.x - p1InScreen.x;
+				screenHeight = p2InScreen.y - p1InScreen.y;
 			} catch {
 				screenWidth = 50f;
 				screenHeight = 50f;
@@ -210,7 +210,7 @@ namespace Managers {
 			}
 		}
 
-		private void UpdateGroupPositions(float normaScore, bool first) {
+		private void UpdateGroupPositions(float normalScore, bool first) {
 			if (first) {
 				// The world x of the screen's left edge, negated, is used as half the screen
 				// width.
@@ -227,18 +227,18 @@ namespace Managers {
 				// nearer either group than the groups are to each other, both ease toward the mean
 				// of all three. Otherwise only one group steps, at a speed proportional to its
 				// distance.
-				var targetX = -normaScore * halfScreenX;
+				var targetX = -normalScore * halfScreenX;
 				var curDist = Mathf.Abs(polPos.x - pPos.x);
-				var targDist = Mathf.Abs(targetX - pPos.x);
-				var targDist2 = Mathf.Abs(targetX - polPos.x);
-				if (targDist < curDist || targDist2 < curDist) {
+				var crowdTargetDist = Mathf.Abs(targetX - pPos.x);
+				var policeTargetDist = Mathf.Abs(targetX - polPos.x);
+				if (crowdTargetDist < curDist || policeTargetDist < curDist) {
 					var targ = (pPos.x + polPos.x + targetX) / 3f;
 					pPos.x = Mathf.Lerp(pPos.x, targ, Time.deltaTime / 2.5f);
 					polPos.x = Mathf.Lerp(polPos.x, targ, Time.deltaTime / 2.5f);
-				} else if (targDist > targDist2) {
-					polPos.x -= Time.deltaTime * targDist2 / 5;
+				} else if (crowdTargetDist > policeTargetDist) {
+					polPos.x -= Time.deltaTime * policeTargetDist / 5;
 				} else {
-					pPos.x += Time.deltaTime * targDist / 5;
+					pPos.x += Time.deltaTime * crowdTargetDist / 5;
 				}
 			}
 
